@@ -9,6 +9,7 @@ using Xunit;
 // One run of the Player from a fresh start, with no saved preferences, driven by typed commands.
 public class Session {
   readonly StringWriter output = new StringWriter();
+  int mark;
 
   public Session(bool keepPrefs = false) {
     if (!keepPrefs) File.Delete("PlayerPrefs.txt");
@@ -16,11 +17,12 @@ public class Session {
     Program.Start();
   }
 
-  // Runs the commands and returns what the Player printed meanwhile.
+  // Runs the commands and returns what the Player printed since the last call.
   public string Do(params string[] commands) {
-    int from = output.GetStringBuilder().Length;
     foreach (string command in commands) Program.Run(command);
-    return output.ToString().Substring(from);
+    string printed = output.ToString().Substring(mark);
+    mark = output.GetStringBuilder().Length;
+    return printed;
   }
 
   // The screen pixel over a world point.
@@ -28,6 +30,28 @@ public class Session {
 
   // The line of `show` for the first live object of that name.
   public string Line(string name) => Do("show").Split('\n').FirstOrDefault(l => l.StartsWith(name + " "));
+
+  // Through the menus to level select, then to the level button at that world point.
+  public static Session Level(float buttonX, bool keepPrefs = false) {
+    var s = new Session(keepPrefs);
+    s.Do("wait 0.5", "click 960 540", "wait 0.6", $"click {Px(0, 1)}", "wait 0.1", $"click {Px(buttonX, 0)}", "wait 0.1");
+    return s;
+  }
+
+  // Marks every unlock that level select saved as unlocked.
+  public static void UnlockAll() {
+    Level(-7);
+    File.WriteAllLines("PlayerPrefs.txt", File.ReadAllLines("PlayerPrefs.txt").Select(l => l.Replace("=0", "=1")));
+  }
+
+  // Runs frames until the condition holds; false if it did not within the seconds given.
+  public bool Until(Func<bool> condition, float seconds) {
+    for (int i = 0; i < seconds * 50; i++) {
+      if (condition()) return true;
+      Program.Run("wait 0.02");
+    }
+    return condition();
+  }
 
   public static GameObject[] Enemies => GameObject.FindGameObjectsWithTag("enemy");
 }
