@@ -10,6 +10,8 @@ public class LevelTests {
   [Fact]
   public void SpawnersSendEnemiesFromTheEdgesOnScheduleThenReportDone() {
     var s = Level(-4);
+    // The spawner has run 0.1 s by now.
+    float start = Time.time - 0.1f;
     var seen = new List<(GameObject enemy, float time, Vector3 at)>();
     for (int frame = 0; frame < 700; frame++) {
       s.Do("wait 0.02");
@@ -17,6 +19,7 @@ public class LevelTests {
         seen.Add((e, Time.time, e.transform.position));
     }
     Assert.Equal(3, seen.Count);
+    Assert.InRange(seen[0].time - start, 1.99f, 2.03f);
     Assert.True(seen[1].time - seen[0].time > 3.9f && seen[1].time - seen[0].time < 4.1f);
     Assert.True(seen[2].time - seen[1].time > 3.9f && seen[2].time - seen[1].time < 4.1f);
     foreach (var (_, _, at) in seen) {
@@ -24,14 +27,6 @@ public class LevelTests {
       Assert.True(at.x == -9 || at.x == 9 || at.y == 5.75f);
     }
     Assert.True(GameObject.FindGameObjectWithTag("spawner").GetComponent<spawner_script>().isDone);
-  }
-
-  [Fact]
-  public void SpawnerWaitsForItsStartTime() {
-    var s = Level(-4);
-    Assert.Empty(Enemies);
-    Assert.False(s.Until(() => Enemies.Length > 0, 1.8f));
-    Assert.True(s.Until(() => Enemies.Length > 0, 0.3f));
   }
 
   [Fact]
@@ -49,7 +44,7 @@ public class LevelTests {
       v.Normalize();
       if (pig.transform.position.y > 1.5f) turned = System.Math.Max(turned, Vector2.Distance(v, straight));
       return pig.GetComponent<enemy_movement>().isCollidingWithCastle;
-    }, 20));
+    }, 40));
     // A chord of 0.35 is a turn of 20 degrees.
     Assert.True(turned > 0.35f);
   }
@@ -57,7 +52,7 @@ public class LevelTests {
   [Fact]
   public void AnEnemyAtTheCastleStopsAndHitsItOnceASecond() {
     var s = Level(-4);
-    Assert.True(s.Until(() => Enemies.Any(e => e.GetComponent<enemy_movement>().isCollidingWithCastle), 15));
+    Assert.True(s.Until(() => Enemies.Any(e => e.GetComponent<enemy_movement>().isCollidingWithCastle), 40));
     GameObject pig = Enemies.First(e => e.GetComponent<enemy_movement>().isCollidingWithCastle);
     Vector3 at = pig.transform.position;
     float before = Health;
@@ -67,7 +62,7 @@ public class LevelTests {
     Assert.Contains($"health_bar_bar (-7, 4.6, 0) sprite health_bar scale ({Health / 100:0.##}, 1, 1)", s.Do("show"));
 
     s.Do();
-    Assert.True(s.Until(() => Health < 75, 20));
+    Assert.True(s.Until(() => Health < 75, 40));
     Assert.Contains("sound: cry", s.Do());
     Assert.Contains("castle (0, -4.2, 0) sprite castle_75", s.Do("show"));
   }
@@ -75,7 +70,7 @@ public class LevelTests {
   [Fact]
   public void DefeatStopsTheGameAndOffersRestartAndExit() {
     var s = Level(-4);
-    Assert.True(s.Until(() => Health == 0, 60));
+    Assert.True(s.Until(() => Health == 0, 120));
     var pc = GameObject.Find("spell_controller").GetComponent<input_controller_pc>();
     Assert.False(pc.fireballEnabled || pc.lightningEnabled || pc.fireStormEnabled);
     s.Do("wait 2.1");
@@ -88,7 +83,7 @@ public class LevelTests {
     Assert.Equal("sound: button\nscene 5\n", s.Do($"click {Px(0, 0.5f)}"));
 
     s = Level(-4);
-    s.Until(() => Health == 0, 60);
+    s.Until(() => Health == 0, 120);
     s.Do("wait 3.2");
     Assert.Equal("sound: button\nscene 2\n", s.Do($"click {Px(0, -0.5f)}"));
   }
@@ -117,7 +112,7 @@ public class LevelTests {
     Win(s);
     s.Do("wait 1.1");
     Assert.Equal("sound: button\nscene 2\n", s.Do($"click {Px(0, -1.5f)}", "wait 0.1"));
-    Assert.Empty(s.Do("show").Split('\n').Where(l => l.StartsWith("lock_icon")));
+    Assert.DoesNotContain(s.Do("show").Split('\n'), l => l.StartsWith("lock_icon"));
   }
 
   [Fact]

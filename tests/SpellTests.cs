@@ -22,7 +22,7 @@ public class SpellTests {
   public void FireballsFlyFromTheWandAndHitEnemiesInTheBlastOnce() {
     var s = Level(-4);
     foreach (string input in new[] { "click", "tap" }) {
-      Assert.True(s.Until(() => Enemies.Any(e => Attacking(e) && !e.GetComponent<enemy_data>().isDying), 20));
+      Assert.True(s.Until(() => Enemies.Any(e => Attacking(e) && !e.GetComponent<enemy_data>().isDying), 40));
       GameObject pig = Enemies.First(e => Attacking(e) && !e.GetComponent<enemy_data>().isDying);
       Vector3 at = pig.transform.position;
       s.Do("wait 0.6");

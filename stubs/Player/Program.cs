@@ -165,8 +165,8 @@ public static class Program {
   static bool Build(int n) {
     switch (n) {
       case 0: case 3: case 4:
-        GameObject screen = Make(new[] { "splash", "", "", "controls", "credits" }[n], 0, 0, 0, n == 0 ? "splash" : n == 3 ? "controls" : "credits");
-        Add<switch_scene>(screen, s => { s.levelToLoad = 1; s.buttonSound = A("button"); s.waitForTap = n != 0; });
+        string screen = n == 0 ? "splash" : n == 3 ? "controls" : "credits";
+        Add<switch_scene>(Make(screen, 0, 0, 0, screen), s => { s.levelToLoad = 1; s.buttonSound = A("button"); s.waitForTap = n != 0; });
         return true;
       case 1:
         Add<title_menu>(Make("title_menu", 0, 0, 0, "title"), t => {

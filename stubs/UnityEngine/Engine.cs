@@ -164,7 +164,7 @@ namespace UnityEngine {
   }
 
   public enum KeyCode { Space, Escape, LeftShift, RightShift }
-  public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+  public enum TouchPhase { Began, Moved, Stationary, Ended }
 
   public struct Touch {
     public Vector2 position;

@@ -30,9 +30,7 @@ namespace UnityEngine {
     public Vector2 velocity;
   }
 
-  public class Collision2D {
-    public Collider2D collider;
-  }
+  public class Collision2D { }
 
   public struct RaycastHit2D {
     public Collider2D collider;
@@ -50,9 +48,9 @@ namespace UnityEngine {
     internal static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
     static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
-    public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
-      if (ignore) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
-      else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
+    public static void IgnoreLayerCollision(int layer1, int layer2) {
+      ignored.Add((layer1, layer2));
+      ignored.Add((layer2, layer1));
     }
 
     static IEnumerable<Collider2D> Colliders =>
@@ -102,7 +100,7 @@ namespace UnityEngine {
           if (touching == was) continue;
           if (touching) contacts.Add((mine, other)); else contacts.Remove((mine, other));
           if (other.isTrigger) { if (touching) Engine.Send(body.gameObject, "OnTriggerEnter2D", other); }
-          else Engine.Send(body.gameObject, touching ? "OnCollisionEnter2D" : "OnCollisionExit2D", new Collision2D { collider = other });
+          else Engine.Send(body.gameObject, touching ? "OnCollisionEnter2D" : "OnCollisionExit2D", new Collision2D());
         }
       }
     }
