@@ -50,12 +50,6 @@ public class MenuTests {
     Assert.Equal("sound: button\nscene 1\n", s.Do("click 100 100"));
   }
 
-  static Session AtLevelSelect() {
-    var s = AtTitle();
-    s.Do($"click {Px(0, 1)}", "wait 0.1");
-    return s;
-  }
-
   [Fact]
   public void LevelSelectLocksLevelsUntilTheirUnlockIsSaved() {
     var s = AtLevelSelect();
@@ -69,8 +63,7 @@ public class MenuTests {
 
     // Level select saved both keys as locked; level 1's now says unlocked.
     File.WriteAllLines("PlayerPrefs.txt", File.ReadAllLines("PlayerPrefs.txt").Select(l => l.Contains("level1") ? l.Replace("=0", "=1") : l));
-    s = new Session(keepPrefs: true);
-    s.Do("wait 0.5", "click 960 540", "wait 0.6", $"click {Px(0, 1)}", "wait 0.1");
+    s = AtLevelSelect(keepPrefs: true);
     Assert.Single(s.Do("show").Split('\n'), l => l.StartsWith("lock_icon"));
     Assert.Equal("sound: button\nscene 6\n", s.Do($"click {Px(0, 0)}"));
   }

@@ -31,10 +31,17 @@ public class Session {
   // The line of `show` for the first live object of that name.
   public string Line(string name) => Do("show").Split('\n').FirstOrDefault(l => l.StartsWith(name + " "));
 
-  // Through the menus to level select, then to the level button at that world point.
-  public static Session Level(float buttonX, bool keepPrefs = false) {
+  // Through the splash and the title to level select.
+  public static Session AtLevelSelect(bool keepPrefs = false) {
     var s = new Session(keepPrefs);
-    s.Do("wait 0.5", "click 960 540", "wait 0.6", $"click {Px(0, 1)}", "wait 0.1", $"click {Px(buttonX, 0)}", "wait 0.1");
+    s.Do("wait 0.5", "click 960 540", "wait 0.6", $"click {Px(0, 1)}", "wait 0.1");
+    return s;
+  }
+
+  // Level select, then the level button at that world point.
+  public static Session Level(float buttonX, bool keepPrefs = false) {
+    var s = AtLevelSelect(keepPrefs);
+    s.Do($"click {Px(buttonX, 0)}", "wait 0.1");
     return s;
   }
 

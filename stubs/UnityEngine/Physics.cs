@@ -53,7 +53,7 @@ namespace UnityEngine {
       ignored.Add((layer2, layer1));
     }
 
-    static IEnumerable<Collider2D> Colliders =>
+    static List<Collider2D> Colliders =>
       Engine.objects.Where(o => !o.destroyed).SelectMany(o => o.components.OfType<Collider2D>()).Where(c => !c.destroyed).ToList();
 
     static bool Overlap(Bounds a, Bounds b) =>
@@ -89,7 +89,7 @@ namespace UnityEngine {
       var bodies = Engine.objects.Where(o => !o.destroyed).Select(o => o.rigidbody2D).Where(b => b != null).ToList();
       foreach (Rigidbody2D body in bodies)
         body.transform.position = body.transform.position + (Vector3)(body.velocity * dt);
-      var colliders = Colliders.ToList();
+      List<Collider2D> colliders = Colliders;
       contacts.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
       foreach (Rigidbody2D body in bodies) {
         Collider2D mine = body.collider2D;
