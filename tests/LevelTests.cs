@@ -35,18 +35,22 @@ public class LevelTests {
     s.Until(() => Enemies.Length > 0, 3);
     GameObject pig = Enemies[0];
     // Straight to the castle from here runs through the rock at (4, 1).
-    pig.transform.position = new Vector3(4.8f, 3, 5);
-    Vector2 straight = new Vector2(-4.8f, -7.2f);
+    pig.transform.position = new Vector3(4.2f, 2, 5);
+    Vector2 straight = new Vector2(-4.2f, -6.2f);
     straight.Normalize();
     float turned = 0;
+    bool inRock = false;
     Assert.True(s.Until(() => {
       Vector2 v = pig.rigidbody2D.velocity;
       v.Normalize();
-      if (pig.transform.position.y > 1.5f) turned = System.Math.Max(turned, Vector2.Distance(v, straight));
+      Vector3 p = pig.transform.position;
+      if (p.y > 1.5f) turned = System.Math.Max(turned, Vector2.Distance(v, straight));
+      inRock |= System.Math.Abs(p.x - 4) < 0.5f && System.Math.Abs(p.y - 1) < 0.5f;
       return pig.GetComponent<enemy_movement>().isCollidingWithCastle;
     }, 40));
     // A chord of 0.35 is a turn of 20 degrees.
     Assert.True(turned > 0.35f);
+    Assert.False(inRock);
   }
 
   [Fact]

@@ -142,7 +142,7 @@ public static class Program {
     Add<fireball>(fire, f => { f.speed = 8; f.damage = 10; f.blastRadius = 0.5f; f.explosionScale = 1; f.explosionDuration = 0.5f; f.explosionSound = A("explosion"); });
     Add<Animator>(fire);
     Add<Rigidbody2D>(fire);
-    Add<CircleCollider2D>(fire, c => c.radius = 0.15f);
+    Add<CircleCollider2D>(fire, c => { c.radius = 0.15f; c.isTrigger = true; });
     Engine.Prefab(fire, "fireball");
 
     GameObject pauseScreen = Make("pause_screen", 0, 0, -1, "pause_screen");

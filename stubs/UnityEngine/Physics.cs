@@ -84,18 +84,33 @@ namespace UnityEngine {
       return lo <= hi;
     }
 
-    // Moves every body by its velocity, then tells bodies which overlaps started or ended.
+    static bool Collide(Collider2D a, Collider2D b) => a.gameObject != b.gameObject && !ignored.Contains((a.gameObject.layer, b.gameObject.layer));
+
+    // Moves every body by its velocity and out of solid colliders without a body, then tells bodies
+    // which overlaps started or ended.
     internal static void Step(float dt) {
       var bodies = Engine.objects.Where(o => !o.destroyed).Select(o => o.rigidbody2D).Where(b => b != null).ToList();
       foreach (Rigidbody2D body in bodies)
         body.transform.position = body.transform.position + (Vector3)(body.velocity * dt);
       List<Collider2D> colliders = Colliders;
+      foreach (Rigidbody2D body in bodies) {
+        Collider2D mine = body.collider2D;
+        if (mine == null || mine.isTrigger) continue;
+        foreach (Collider2D other in colliders) {
+          if (other.isTrigger || other.rigidbody2D != null || !Collide(mine, other)) continue;
+          Bounds a = mine.bounds, b = other.bounds;
+          float dx = Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x), dy = Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y);
+          if (dx <= 0 || dy <= 0) continue;
+          Vector3 push = dx < dy ? new Vector3(a.center.x < b.center.x ? -dx : dx, 0, 0) : new Vector3(0, a.center.y < b.center.y ? -dy : dy, 0);
+          body.transform.position = body.transform.position + push;
+        }
+      }
       contacts.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
       foreach (Rigidbody2D body in bodies) {
         Collider2D mine = body.collider2D;
         if (mine == null) continue;
         foreach (Collider2D other in colliders) {
-          if (other.gameObject == body.gameObject || ignored.Contains((body.gameObject.layer, other.gameObject.layer))) continue;
+          if (!Collide(mine, other)) continue;
           bool touching = Overlap(mine.bounds, other.bounds), was = contacts.Contains((mine, other));
           if (touching == was) continue;
           if (touching) contacts.Add((mine, other)); else contacts.Remove((mine, other));
