@@ -313,7 +313,8 @@ public class input_controller : MonoBehaviour {
 		//If casting animation hasn't been played, do standard attack.
 		if (!playedCastAnim && createFireball) {
 			// Step one of two: turn and play the animation now. The fireball spawns after
-			// timeBetweenAnimAndCast seconds, still aimed at interactionPos.
+			// timeBetweenAnimAndCast seconds, aimed at fireballTarget, so later touches leave it alone.
+			fireballTarget = interactionPos;
 			Vector3 direction = interactionPos - dayne.transform.position;
 			direction.Normalize();
 			float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
@@ -340,8 +341,8 @@ public class input_controller : MonoBehaviour {
 			if (timeElapsedSinceAnim >= timeBetweenAnimAndCast) {
 				lastFireballCast = Time.time;
 				GameObject fireballObj = (GameObject)Instantiate(Resources.Load("fireball"));
-                fireballObj.transform.position = dayne.GetComponent<player_data>().GetFireballStartPos(interactionPos);
-				fireballObj.GetComponent<fireball> ().SetImpactPosition(interactionPos);
+                fireballObj.transform.position = dayne.GetComponent<player_data>().GetFireballStartPos(fireballTarget);
+				fireballObj.GetComponent<fireball> ().SetImpactPosition(fireballTarget);
 				playedCastAnim = false;
 				timeElapsedSinceAnim = 0;
 
@@ -462,6 +463,7 @@ public class input_controller : MonoBehaviour {
     private float lastBlastCast;
     private float lastLightningCast;
     private Vector3 interactionPos;
+    private Vector3 fireballTarget;
 
     private bool playedCastAnim;
     private bool createFireball;

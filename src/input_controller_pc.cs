@@ -30,6 +30,7 @@ public class input_controller_pc : MonoBehaviour {
   float lastBlastCast;
   float lastLightningCast;
   Vector3 interactionPos;
+  Vector3 fireballTarget;
   Vector3 lastLightningPosition;
   bool playedCastAnim;
 
@@ -138,8 +139,10 @@ public class input_controller_pc : MonoBehaviour {
       }
     }
     else if (lightningActive) {
-      // While drawing, the drain is the distance the cursor moved in the previous frame's sample.
+      // While drawing, the drain is the distance the cursor moved in the previous frame's sample,
+      // taken once, so frames with no sample (paused) drain nothing.
       lightningDistance -= lightningDistanceMoved;
+      lightningDistanceMoved = 0;
     }
     if (isPaused) {
       pauseButton.GetComponent<SpriteRenderer>().color = new Color(0, 0, 0, 0);
@@ -249,6 +252,7 @@ public class input_controller_pc : MonoBehaviour {
     // The fireball is spawned later, after timeBetweenAnimAndCast, so the throw animation plays
     // first.
     if (!playedCastAnim && createFireball) {
+      fireballTarget = interactionPos;
       Vector3 diff = interactionPos - dayne.transform.position;
       diff.Normalize();
       float rot_z = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
@@ -268,8 +272,8 @@ public class input_controller_pc : MonoBehaviour {
         // The fireball cooldown counts from the spawn, not from the click.
         lastFireballCast = Time.time;
         GameObject fireball = (GameObject)Instantiate(Resources.Load("fireball"));
-        fireball.transform.position = dayne.GetComponent<player_data>().GetFireballStartPos(interactionPos);
-        fireball.GetComponent<fireball>().SetImpactPosition(interactionPos);
+        fireball.transform.position = dayne.GetComponent<player_data>().GetFireballStartPos(fireballTarget);
+        fireball.GetComponent<fireball>().SetImpactPosition(fireballTarget);
         playedCastAnim = false;
         timeElapsedSinceAnim = 0;
         interactionPos = Vector3.zero;

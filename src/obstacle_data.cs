@@ -93,7 +93,7 @@ public class obstacle_data : MonoBehaviour {
         GameObject go = (GameObject)Instantiate(Resources.Load("sound_source"));
         go.GetComponent<play_sound_effect>().PlaySound(buildingDamageSound, 1, 2);
       }
-      else if (healthPoints <= (maxHealthPoints - (2 * (maxHealthPoints / 3))) && !currentSprite.Equals(buildingDamageState2)) {
+      else if (healthPoints > 0 && healthPoints <= (maxHealthPoints - (2 * (maxHealthPoints / 3))) && !currentSprite.Equals(buildingDamageState2)) {
         GetComponent<SpriteRenderer>().sprite = buildingDamageState2;
         GameObject go = (GameObject)Instantiate(Resources.Load("sound_source"));
         go.GetComponent<play_sound_effect>().PlaySound(buildingDamageSound, 1, 2);

@@ -187,6 +187,10 @@ public class LevelTests {
     Assert.Contains("building (-2, 0.5, 0) sprite building_2", s.Do("wait 0.02", "show"));
     building.DoDamageToObstacle(30);
     Assert.Contains("building (-2, 0.5, 0) sprite building_3", s.Do("wait 0.02", "show"));
+    building.DoDamageToObstacle(10);
+    string screen = s.Do("wait 0.02", "show");
+    Assert.Contains("building (-2, 0.5, 0) sprite building_3", screen);
+    Assert.DoesNotContain("building_damage", screen);
     Assert.Equal(0, GameObject.Find("building").transform.childCount);
 
     s.Until(() => Enemies.Length > 0, 3);

@@ -29,6 +29,8 @@ public class SpellTests {
       Assert.Matches(@"^sound: throw[12]\n$", s.Do($"{input} {Px(at.x, at.y)}"));
       Assert.Contains("rotation", s.Line("wizard"));
       float clicked = Time.time;
+      // Another click or tap before the throw leaves its target alone.
+      s.Do($"{input} {Px(-6, 3)}");
       Assert.True(s.Until(() => GameObject.Find("fireball(Clone)") != null, 0.5f));
       Assert.InRange(Time.time - clicked, 0.17f, 0.21f);
       // The wand tip, 0.58 from the wizard.
@@ -113,6 +115,11 @@ public class SpellTests {
     UnlockAll();
     var s = Level(0, keepPrefs: true);
     obstacle_data rock = GameObject.FindGameObjectsWithTag("obstacle").First(o => o.transform.position.x == 0).GetComponent<obstacle_data>();
+    // Paused while drawing, the meter keeps its level until continue and release.
+    s.Do("wait 0.5", $"mouse {Px(-2, -1)}", "hold Space", $"mouse {Px(2, -1)}", "key Escape", "wait 1");
+    Assert.Matches(@"lightning_bar_bar \(-7, 4, 0\) sprite lightning_bar scale \(0\.7", s.Do("show"));
+    Assert.StartsWith("sound: button\nsound: lightning_shoot\n", s.Do("key Escape", "release Space"));
+
     s.Do("wait 0.5", $"mouse {Px(-3, 1.5f)}", "hold Space");
     // The path through the rock's spell collider ends the draw at once.
     Assert.Equal("sound: lightning_shoot\n", s.Do($"mouse {Px(3, 1.5f)}", "wait 0.02"));
