@@ -182,9 +182,8 @@ public class enemy_movement : MonoBehaviour {
 		
 		Vector3 toCastle;
 		
-		// The names say 40 but the rotation is ±10 degrees.
-		Quaternion diverge_40_CW = Quaternion.AngleAxis(10, Vector3.forward);
-		Quaternion diverge_40_CCW = Quaternion.AngleAxis(-10, Vector3.forward);
+		Quaternion diverge_10_CW = Quaternion.AngleAxis(10, Vector3.forward);
+		Quaternion diverge_10_CCW = Quaternion.AngleAxis(-10, Vector3.forward);
 
 		// Drawn before the early return so both fallback paths share the same random heading.
 		float x = Random.Range(-1f,1f);
@@ -215,8 +214,8 @@ public class enemy_movement : MonoBehaviour {
 		
 		/* WHISKERS */
 		Vector3 CenterWhisker = toCastle;
-		Vector3 CWWhisker = diverge_40_CW * CenterWhisker;
-		Vector3 CCWWhisker = diverge_40_CCW * CenterWhisker;
+		Vector3 CWWhisker = diverge_10_CW * CenterWhisker;
+		Vector3 CCWWhisker = diverge_10_CCW * CenterWhisker;
 		
 		CWWhisker.z = 0;
 		CCWWhisker.z = 0;

@@ -139,9 +139,9 @@ public class fireball : MonoBehaviour {
 						// obstacle with no children is never hit.
 						if(obstacle.transform.childCount > 0)
 						{
-							GameObject credt = obstacle.transform.GetChild (0).gameObject;
+							GameObject spellCollider = obstacle.transform.GetChild (0).gameObject;
 							
-							if(credt.collider2D.bounds.Intersects(blastRadiusCollider.collider2D.bounds))
+							if(spellCollider.collider2D.bounds.Intersects(blastRadiusCollider.collider2D.bounds))
 							{
 								if(obstacle.GetComponent<obstacle_data>().isDestructible) // if it's destructible, do damage to it
 								{

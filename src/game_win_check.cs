@@ -5,7 +5,7 @@ public class game_win_check : MonoBehaviour {
 	public int WinSceneToLoad;
 	
 	GameObject[] spawners;
-	int numOfSpawnerts;
+	int numOfSpawners;
 
 	public float timeBeforeShowingVictoryScreen;
 
@@ -22,9 +22,9 @@ public class game_win_check : MonoBehaviour {
 		victoryScreenShowing = false;
 		foreach(GameObject spawner in spawners)
 		{
-			// numOfSpawnerts counts spawners not done at start but the win check does not use it.
+			// numOfSpawners counts spawners not done at start but the win check does not use it.
 			if(!spawner.GetComponent<spawner_script>().isDone)
-				numOfSpawnerts++;
+				numOfSpawners++;
 		}
 	}
 
