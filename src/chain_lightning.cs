@@ -173,7 +173,7 @@ public class chain_lightning : MonoBehaviour {
 		enemies = GameObject.FindGameObjectsWithTag("enemy").ToList();
 
 		obstacles = GameObject.FindGameObjectsWithTag("obstacle").ToList();
-		obstacles.AddRange(GameObject.FindGameObjectsWithTag("spire").ToList());
+		obstacles.AddRange(GameObject.FindGameObjectsWithTag("spire"));
 
 		bool encounteredAnObstacle = false;
 
@@ -202,9 +202,7 @@ public class chain_lightning : MonoBehaviour {
 					continue;
 				}
 				
-				Bounds b2 = enemy.transform.collider2D.bounds;
-				
-				if (b2.Intersects(testObject.collider2D.bounds))
+				if (enemy.transform.collider2D.bounds.Intersects(testObject.collider2D.bounds))
 				{
 					// Enemies named neither pig nor chicken take no damage but still mark a hit
 					// point.

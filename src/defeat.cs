@@ -89,9 +89,7 @@ public class defeat : MonoBehaviour {
 	void ExecuteInteraction(Vector3 interactionPos)
 	{
 		// If clicking/tapping on the "restart" button....
-		Bounds b1 = restartButton.collider2D.bounds;
-		
-		if(b1.Contains(interactionPos))
+		if(restartButton.collider2D.bounds.Contains(interactionPos))
 		{
 			// Play button sound.
 			GameObject playSound = Instantiate(Resources.Load("sound_source")) as GameObject;
@@ -105,9 +103,7 @@ public class defeat : MonoBehaviour {
 		}
 		
 		// If clicking/tapping on the "exit" button....
-		Bounds b2 = exitButton.collider2D.bounds;
-		
-		if(b2.Contains(interactionPos))
+		if(exitButton.collider2D.bounds.Contains(interactionPos))
 		{
 			// Play button sound.
 			GameObject playSound = Instantiate(Resources.Load("sound_source")) as GameObject;

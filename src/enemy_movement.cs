@@ -176,9 +176,7 @@ public class enemy_movement : MonoBehaviour {
 	/// </summary>
 	Vector3 GetDirectionFromWhiskers()
 	{
-		Vector3 pos = transform.position;
-		
-		Vector3 positionForRays = new Vector3 (pos.x, transform.position.y, 0);
+		Vector3 positionForRays = new Vector3 (transform.position.x, transform.position.y, 0);
 		
 		Vector3 toCastle;
 		
@@ -203,8 +201,6 @@ public class enemy_movement : MonoBehaviour {
 		// Rays ignore the Enemies, Spells and Default layers, so enemies do not steer around each
 		// other or around spells.
 		LayerMask layerMask = ~((1 << LayerMask.NameToLayer("Enemies")) | (1 << LayerMask.NameToLayer("Spells")) | (1 << LayerMask.NameToLayer("Default")));
-
-		Vector3 position2d = positionForRays;
 		
 		toCastle = castle.transform.position - transform.position;
 		toCastle.z = 0;
@@ -226,9 +222,9 @@ public class enemy_movement : MonoBehaviour {
 		CWWhisker =  CWWhisker * whiskerLength;
 		CCWWhisker =  CCWWhisker * whiskerLength;
 		
-		RaycastHit2D center2D = Physics2D.Raycast(position2d, CenterWhisker, whiskerLength, layerMask);
-		RaycastHit2D CW2D = Physics2D.Raycast(position2d, CWWhisker, whiskerLength, layerMask);
-		RaycastHit2D CCW2D = Physics2D.Raycast(position2d, CCWWhisker, whiskerLength, layerMask);
+		RaycastHit2D center2D = Physics2D.Raycast(positionForRays, CenterWhisker, whiskerLength, layerMask);
+		RaycastHit2D CW2D = Physics2D.Raycast(positionForRays, CWWhisker, whiskerLength, layerMask);
+		RaycastHit2D CCW2D = Physics2D.Raycast(positionForRays, CCWWhisker, whiskerLength, layerMask);
 		
 		Debug.DrawRay(transform.position, CenterWhisker, Color.red);
 		Debug.DrawRay(transform.position, CWWhisker, Color.red);
@@ -245,7 +241,7 @@ public class enemy_movement : MonoBehaviour {
 		CW1.z = 0;
 		CW1.Normalize();
 		CW1 =  CW1 * whiskerLength;
-		RaycastHit2D CW1_2D = Physics2D.Raycast(position2d, CW1, whiskerLength, layerMask);
+		RaycastHit2D CW1_2D = Physics2D.Raycast(positionForRays, CW1, whiskerLength, layerMask);
 		Debug.DrawRay(transform.position, CW1, Color.red);
 		if(CW1_2D.collider == null)
 		{
@@ -256,7 +252,7 @@ public class enemy_movement : MonoBehaviour {
 		CCW1.z = 0;
 		CCW1.Normalize();
 		CCW1 =  CCW1 * whiskerLength;
-		RaycastHit2D CCW1_2D = Physics2D.Raycast(position2d, CCW1, whiskerLength, layerMask);
+		RaycastHit2D CCW1_2D = Physics2D.Raycast(positionForRays, CCW1, whiskerLength, layerMask);
 		Debug.DrawRay(transform.position, CCW1, Color.red);
 		if(CCW1_2D.collider == null)
 		{
@@ -267,7 +263,7 @@ public class enemy_movement : MonoBehaviour {
 		CW2.z = 0;
 		CW2.Normalize();
 		CW2 =  CW2 * whiskerLength;
-		RaycastHit2D CW2_2D = Physics2D.Raycast(position2d, CW2, whiskerLength, layerMask);
+		RaycastHit2D CW2_2D = Physics2D.Raycast(positionForRays, CW2, whiskerLength, layerMask);
 		Debug.DrawRay(transform.position, CW2, Color.red);
 		if(CW2_2D.collider == null)
 		{
@@ -277,7 +273,7 @@ public class enemy_movement : MonoBehaviour {
 		CCW2.z = 0;
 		CCW2.Normalize();
 		CCW2 =  CCW2 * whiskerLength;
-		RaycastHit2D CCW2_2D = Physics2D.Raycast(position2d, CCW2, whiskerLength, layerMask);
+		RaycastHit2D CCW2_2D = Physics2D.Raycast(positionForRays, CCW2, whiskerLength, layerMask);
 		Debug.DrawRay(transform.position, CCW2, Color.red);
 		if(CCW2_2D.collider == null)
 		{

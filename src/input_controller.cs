@@ -214,7 +214,7 @@ public class input_controller : MonoBehaviour {
                     dayne.transform.rotation = Quaternion.Euler(0, 0, angle - 90);
                     dayneAnim.SetTrigger("castLightning");
 
-                    GameObject spellShoot = (GameObject)(Instantiate(Resources.Load("sound_source"))) as GameObject;
+                    GameObject spellShoot = (GameObject)Instantiate(Resources.Load("sound_source"));
                     spellShoot.GetComponent<play_sound_effect>().PlaySound(lightningShoot, 1.0f, 2.0f);
 
                     clController.ConductChainLightning(lightningPositions);
@@ -247,7 +247,7 @@ public class input_controller : MonoBehaviour {
                 Bounds pauseButtonBounds = pauseButton.collider2D.bounds;
                 //Enable pause menu on button click if not already paused.
                 if (pauseButtonBounds.Contains(interactionPos) && touch.phase == TouchPhase.Ended && !pauseButtonDisabled) {
-                    GameObject buttonClickSound = (GameObject)(Instantiate(Resources.Load("sound_source"))) as GameObject;
+                    GameObject buttonClickSound = (GameObject)Instantiate(Resources.Load("sound_source"));
                     buttonClickSound.GetComponent<play_sound_effect>().PlaySound(buttonSound, 1.0f, 2.0f);
 
                     isPaused = true;
@@ -267,7 +267,7 @@ public class input_controller : MonoBehaviour {
                     // blastCooldown seconds have passed. Start sets lastBlastCast to
                     // -blastCooldown, so it is ready at time zero.
                     if (blastButtonBounds.Contains(interactionPos) && touch.phase == TouchPhase.Ended && Time.time - lastBlastCast >= blastCooldown && fireStormEnabled) {
-                        GameObject buttonClickSound = (GameObject)(Instantiate(Resources.Load("sound_source"))) as GameObject;
+                        GameObject buttonClickSound = (GameObject)Instantiate(Resources.Load("sound_source"));
                         buttonClickSound.GetComponent<play_sound_effect>().PlaySound(buttonSound, 1.0f, 2.0f);
 
                         Blast();
@@ -288,7 +288,7 @@ public class input_controller : MonoBehaviour {
             Bounds pauseButtonBounds = pauseButton.collider2D.bounds;
             if (pauseButtonBounds.Contains(interactionPos)) {
                 if (Input.GetTouch(0).phase == TouchPhase.Ended && !pauseButtonDisabled) {
-                    GameObject buttonClickSound = (GameObject)(Instantiate(Resources.Load("sound_source"))) as GameObject;
+                    GameObject buttonClickSound = (GameObject)Instantiate(Resources.Load("sound_source"));
 
                     buttonClickSound.GetComponent<play_sound_effect>().PlaySound(buttonSound, 1.0f, 2.0f);
 

@@ -338,8 +338,7 @@ public class input_controller_pc : MonoBehaviour {
     return false;
   }
   float GetDistanceFromLastPosition() {
-    float dist = Vector2.Distance(lightningPositions[lightningPositions.Count - 1], lastLightningPosition);
-    return dist;
+    return Vector2.Distance(lightningPositions[lightningPositions.Count - 1], lastLightningPosition);
   }
   /// <summary>
   /// Fires a fireball at every fire-storm position, with fixed, stronger settings and a purple

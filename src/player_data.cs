@@ -122,8 +122,7 @@ public class player_data : MonoBehaviour {
 	}
 
 	public Vector3 GetFireballStartPos(Vector3 interactionPos) {
-		Vector3 targetPos = interactionPos;
-		Vector3 dir = targetPos - transform.position;
+		Vector3 dir = interactionPos - transform.position;
 		dir.Normalize ();
 
 		// Get the position of the tip of the wand and compute the angle to pass to the resting fireball
@@ -149,7 +148,7 @@ public class player_data : MonoBehaviour {
 	void HealthBarScale() {
   	  	// The x scale is the health fraction, e.g. 40 / 100 gives 0.4. maxPlayerHealth must be
   	  	// non-zero. The y and z scales are copied from this object's own scale.
-  	  	healthBarBar.transform.localScale = new Vector3 ((float) playerHealth / maxPlayerHealth, transform.localScale.y, transform.localScale.z);
+  	  	healthBarBar.transform.localScale = new Vector3 (playerHealth / maxPlayerHealth, transform.localScale.y, transform.localScale.z);
   	}
 
 }

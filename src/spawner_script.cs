@@ -90,8 +90,7 @@ public class spawner_script : MonoBehaviour {
 					}
 					
 
-					GameObject clone = null;
-					clone = (GameObject) Instantiate(enemyPrefab);
+					GameObject clone = (GameObject) Instantiate(enemyPrefab);
 					clone.GetComponent<enemy_data>().SetSound(sound);
 					// Tell the spawner that we've spawned an enemy
 					numEnemies++;
